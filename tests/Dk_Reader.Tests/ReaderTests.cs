@@ -77,5 +77,21 @@ namespace Dk_Reader.Tests
             Assert.Contains(message, errInfo.ToString());
             Assert.Equal("", cardNum.ToString());
         }
+
+        [Theory]
+        [InlineData("0 1 2 3 4 5 6 7 JKK0042", "YB123456|x", 0, "JKK0042", "JJK_OK")]
+        [InlineData(null, "YB123456|x", 0, "YB123456", "SBK_OK")]
+        [InlineData(null, null, -1, "", "reader not connected: no dkSICARD.card")]
+        public void Get_CardNo_TriesHealthCardThenInsuranceCard(string healthCard, string insuranceCard, int expected, string expectedCardNo, string expectedInfo)
+        {
+            Insert(HealthCard, healthCard);
+            Insert(InsuranceCard, insuranceCard);
+            StringBuilder cardNo = new StringBuilder();
+            StringBuilder info = new StringBuilder();
+
+            Assert.Equal(expected, new Reader().Get_CardNo(ref cardNo, ref info));
+            Assert.Equal(expectedCardNo, cardNo.ToString());
+            Assert.Equal(expectedInfo, info.ToString());
+        }
     }
 }
